@@ -18,7 +18,9 @@ namespace VR4LifeInstaller.Tests
             info.Environment["XDG_DATA_HOME"] = data;
             using var p = Process.Start(info);
             p.StandardInput.Close();
-            return p.StandardOutput.ReadToEnd();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
         }
 
         [Fact]
