@@ -16,8 +16,8 @@ namespace VR4LifeInstaller
                 if (File.Exists(loaderOld)) { File.Delete(loaderOld); Console.WriteLine(" - Loader antigo removido."); }
                 if (Directory.Exists(scriptsOld)) { Directory.Delete(scriptsOld, true); Console.WriteLine(" - Pasta de scripts antiga removida."); }
                 
-                string appPlugins = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-                string packageDir = Path.Combine(appPlugins, @"Autodesk\ApplicationPlugins\VR4Life");
+                string commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+                string packageDir = Path.Combine(commonAppData, @"Autodesk\ApplicationPlugins\VR4Life");
                 string contentsDir = Path.Combine(packageDir, "Contents");
                 string scriptsDir = Path.Combine(contentsDir, "scripts");
                 if (!Directory.Exists(scriptsDir)) Directory.CreateDirectory(scriptsDir);
