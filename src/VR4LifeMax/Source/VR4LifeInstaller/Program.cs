@@ -31,8 +31,8 @@ namespace VR4LifeInstaller
                     "</ApplicationPackage>";
                 File.WriteAllText(Path.Combine(packageDir, "PackageContents.xml"), packageXml, Encoding.UTF8);
                 CopyFile("VR4Life-dll.dll", Path.Combine(contentsDir, "VR4Life-dll.dll"));
-                string[] pyFiles = { "run_vr4life.py", "vr4life_updater.py", "version.txt" };
-                foreach (var f in pyFiles) CopyFile(f, Path.Combine(scriptsDir, f));
+                string[] scriptFiles = { "run_vr4life.py", "vr4life_updater.py", "version.txt" };
+                foreach (var f in scriptFiles) CopyFile(f, Path.Combine(scriptsDir, f));
                 string scriptPath = scriptsDir.Replace("\\", "/");
                 string macros = "\r\n" +
                     "macroScript VR4Life_Launcher category:\"Lumen Forge\" (on execute do python.executeFile \"" + scriptPath + "/run_vr4life.py\")\r\n" +
